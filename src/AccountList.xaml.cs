@@ -8,6 +8,15 @@ namespace OBRANOR
     {
         private Label NoProgramsLabel;
 
+        public AccountList()
+        {
+            InitializeComponent();
+
+            LstView = ProgramsList;
+            NoProgramsLabel = NoProgramsMessage;
+            OnRefresh(LstView, EventArgs.Empty);
+        }
+
         void FindLibraryClicked(object sender, EventArgs e)
         {
             MessagingCenter.Send(EventArgs.Empty, "NavToLibrarySelection");
@@ -88,6 +97,30 @@ namespace OBRANOR
     }
     public class TextViewCell : ViewCell
     {
+        public TextViewCell()
+        {
+            Label name = new Label { FontAttributes = FontAttributes.Bold };
+            name.SetBinding(Label.TextProperty, "LibraryAndProgramName");
+            Label person = new Label();
+            person.SetBinding(Label.TextProperty, "FirstLastName");
+            StackLayout buttons = new StackLayout { Orientation = StackOrientation.Horizontal };
+
+            foreach (MenuItem action in new[] { new MenuItem { Text = "More" }, new MenuItem { Text = "Delete", IsDestructive = true } })
+            {
+                EventHandler handler = action.IsDestructive ? OnDelete : (EventHandler)OnMore;
+                action.SetBinding(MenuItem.CommandParameterProperty, "Id");
+                action.Clicked += handler;
+                ContextActions.Add(action);
+
+                Button button = new Button { Text = action.Text };
+                button.SetBinding(Button.CommandParameterProperty, "Id");
+                button.Clicked += handler;
+                buttons.Children.Add(button);
+            }
+
+            View = new StackLayout { Padding = 5, Children = { name, person, buttons } };
+        }
+
 
         void OnMore(object sender, EventArgs e)
         {

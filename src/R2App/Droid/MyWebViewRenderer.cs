@@ -2,6 +2,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Content;
 using Android.Webkit;
+using OBRANOR;
+using R2App.Droid;
+
+[assembly: ExportRenderer(typeof(MyWebView), typeof(MyWebViewRenderer))]
 
 namespace R2App.Droid
 {
@@ -11,7 +15,7 @@ namespace R2App.Droid
         {
 
         }
-        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.WebView> e)
         {
             base.OnElementChanged(e);
 
