@@ -28,6 +28,10 @@ while ((line = Console.ReadLine()?.Trim()) != null && line != "quit")
     {
         Act(line.Split(' ', 2)[0], line.Contains(' ') ? line.Split(' ', 2)[1] : "");
     }
+    catch (InvalidOperationException e) when (e.Source == "System.Linq")
+    {
+        Console.WriteLine("not on the screen: " + line);
+    }
     catch (Exception e)
     {
         Console.WriteLine("the app failed: " + e);
@@ -68,7 +72,15 @@ void Act(string action, string text)
             Find<ListView>(Front()).First().SendRefreshing();
             break;
         case "back":
-            main.SendBackButtonPressed();
+            // An open drawer closes first, as on Android.
+            if (main.IsPresented)
+            {
+                main.IsPresented = false;
+            }
+            else
+            {
+                main.SendBackButtonPressed();
+            }
             break;
         case "yes":
         case "no":
@@ -95,8 +107,11 @@ void Act(string action, string text)
         case "fail":
             WebView().GoTo(text, false);
             break;
-        default:
+        case var address when line.Contains("://"):
             WebView().GoTo(line);
+            break;
+        default:
+            Console.WriteLine("no such action: " + line);
             break;
     }
 }
@@ -137,10 +152,15 @@ IEnumerable<string> Texts(Element element)
         case ViewCell cell:
             return Texts(cell.View);
         case Label label:
-            return new[] { Regex.Replace(label.Text ?? "", "<[^>]+>", "") };
+            return new[] { Plain(label.Text ?? "") };
         default:
             return ((IElementController)element).LogicalChildren.SelectMany(Texts);
     }
+}
+
+string Plain(string html)
+{
+    return Regex.Replace(html.Replace("<br>", "\n"), "<[^>]+>", "");
 }
 
 void Print()
@@ -153,7 +173,7 @@ void Print()
         {
             case Xamarin.Forms.WebView web:
                 Android.Webkit.WebView control = Platform.GetRenderer(web).Control;
-                Console.WriteLine("[web view] " + (control.Html != null ? Regex.Replace(control.Html, "<[^>]+>", "") : control.Url));
+                Console.WriteLine("[web view] " + (control.Html != null ? Plain(control.Html) : control.Url));
                 break;
             case ListView list:
                 Rows(list).ForEach(row => Console.WriteLine("  * " + string.Join(" | ", Texts(row))));
