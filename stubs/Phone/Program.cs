@@ -26,7 +26,8 @@ while ((line = Console.ReadLine()?.Trim()) != null && line != "quit")
 {
     try
     {
-        Act(line.Split(' ', 2)[0], line.Contains(' ') ? line.Split(' ', 2)[1] : "");
+        string[] words = line.Split(' ', 2);
+        Act(words[0], words.Length > 1 ? words[1] : "");
     }
     catch (InvalidOperationException e) when (e.Source == "System.Linq")
     {
