@@ -62,7 +62,10 @@ namespace OBRANOR
 
         public void ReloadBrowser()
         {
-            Browser.Source = (Browser.Source as UrlWebViewSource).Url;
+            if (Browser.Source is UrlWebViewSource source)
+            {
+                Browser.Source = source.Url;
+            }
 
         }
 
@@ -117,11 +120,13 @@ namespace OBRANOR
                 DomainsToIgnoreForExternalBrowserOpen = new Dictionary<string, string>();
                 try
                 {
-                    WebClient client = new WebClient();
-                    string result = client.DownloadString("https://www.readingportal.example/DomainList.html");
-                    foreach(string dom in result.Split(','))
+                    using (WebClient client = new WebClient())
                     {
-                        DomainsToIgnoreForExternalBrowserOpen.Add(dom, dom);
+                        string result = client.DownloadString("https://www.readingportal.example/DomainList.html");
+                        foreach(string dom in result.Split(','))
+                        {
+                            DomainsToIgnoreForExternalBrowserOpen[dom] = dom;
+                        }
                     }
                 }
                 catch { }
@@ -144,7 +149,7 @@ namespace OBRANOR
         //return true if the Url is a command (and the app should handle it)
         public bool IsCommandUrl(string Url)
         {
-            return Url.Contains("https://routing/dispatch.php?") || Url.Contains("http://routing/dispatch.php?");
+            return Url.StartsWith("https://routing/dispatch.php?") || Url.StartsWith("http://routing/dispatch.php?");
         }
 
         public bool WebTimedOut(string Url)
@@ -342,6 +347,7 @@ namespace OBRANOR
             {
                 if (IsCommandUrl(lwrUrl))
                 {
+                    e.Cancel = true;
                     var query = Utilities.DecodeQueryParameters(uri);
                     var act = Utilities.GetStrDictValue(query, "act");
                     var cmd = Utilities.GetMobileCommand(act);

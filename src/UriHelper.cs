@@ -21,7 +21,7 @@ namespace OBRANOR
             // "". Values are not URL-decoded.
             return uri.Query.TrimStart('?')
                             .Split(new[] { '&', ';' }, StringSplitOptions.RemoveEmptyEntries)
-                            .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
+                            .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.None))
                             .GroupBy(parts => parts[0],
                                      parts => parts.Length > 2 ? string.Join("=", parts, 1, parts.Length - 1) : parts.Length > 1 ? parts[1] : "")
                             .ToDictionary(grouping => grouping.Key,

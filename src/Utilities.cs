@@ -51,7 +51,7 @@ namespace OBRANOR
 
             return uri.Query.TrimStart('?')
                             .Split(new[] { '&', ';' }, StringSplitOptions.RemoveEmptyEntries)
-                            .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
+                            .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.None))
                             .GroupBy(parts => parts[0],
                                      parts => parts.Length > 2 ? string.Join("=", parts, 1, parts.Length - 1) :
                                                                   (parts.Length > 1 ? parts[1] : ""))
@@ -65,9 +65,7 @@ namespace OBRANOR
                 string value = d[key];
                 int retval;
 
-                int.TryParse(value, out retval);
-
-                return retval;
+                return int.TryParse(value, out retval) ? retval : -1;
             }
 
             return -1;

@@ -28,7 +28,7 @@ namespace OBRANOR.Tests
 
             Assert.Equal("Tom & Jerry", Utilities.GetStrDictValue(query, "n"));
             Assert.Equal("", Utilities.GetStrDictValue(query, "u"));
-            Assert.Equal((5, 0, -1), (Utilities.GetIntDictValue(query, "tid"), Utilities.GetIntDictValue(query, "i"), Utilities.GetIntDictValue(query, "id")));
+            Assert.Equal((5, -1, -1), (Utilities.GetIntDictValue(query, "tid"), Utilities.GetIntDictValue(query, "i"), Utilities.GetIntDictValue(query, "id")));
         }
 
         [Fact]

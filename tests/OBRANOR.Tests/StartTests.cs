@@ -44,6 +44,13 @@ namespace OBRANOR.Tests
             app.SendResume();
             Assert.NotSame(shown, Browser.Source);
             Assert.Equal(LibrarySelection, Url);
+
+            // The not-reachable page has no address to reload; it stays on show.
+            GoTo(LibrarySelection, false);
+            app.SendSleep();
+            app.SleepTime = app.SleepTime.AddMinutes(-15);
+            app.SendResume();
+            Assert.Contains("Internet was not reachable", View.Html);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace OBRANOR.Tests
             Assert.Equal(new Uri("https://www.elsewhere.example/a"), Assert.Single(activity.OpenedUris));
             Assert.Equal(Login(East, "east"), Url);
 
-            foreach (string stay in new[] { East + "/b.aspx", "https://www.youtube.com/watch?v=1", "https://partner.example/c", "https://sso.example/in?ignoredom=sso.example", "https://sso.example/next" })
+            foreach (string stay in new[] { East + "/b.aspx", "https://www.youtube.com/watch?v=1", "https://partner.example/c", "https://sso.example/in?ignoredom=sso.example", "https://sso.example/next", "https://www.youtube.com/watch?v=1&r=https://routing/dispatch.php?&act=dma" })
             {
                 GoTo(stay);
                 Assert.Equal(stay, Url);
