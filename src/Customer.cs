@@ -157,7 +157,7 @@ namespace OBRANOR
         /// <summary>
         /// Matches the start of LibraryAndProgramName, with the ", " kept at the end.
         /// </summary>
-        public string LibraryName2
+        public string LibraryNameWithComma
         {
             get
             {
